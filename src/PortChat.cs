@@ -53,9 +53,9 @@ public class PortChat
                 string Command = sr.ReadLine();
                 string Setdata = sr.ReadLine();
 
-                // With no arguments the file is empty, so the first ReadLine returns null and the
-                // tool prints usage and quits.
-                if (RS232 == null)
+                // With no arguments, or a port and no command, a ReadLine returns null and the tool
+                // prints usage and quits.
+                if (RS232 == null || Command == null)
                 {
                     System.Console.WriteLine("*****Please after RS232.exe add command: ");
                     System.Console.WriteLine("*****sample:reand from Arduino            RS232.exe COM8 COLOR ");
@@ -168,7 +168,7 @@ public class PortChat
         {
             getoffset = null;
         }
-        System.Console.WriteLine("Read_offset=" + getoffset, 0);
+        System.Console.WriteLine("Read_offset={1}", 0, getoffset);
 
         // No reply within the timeout ends the whole process with exit code 1.
         if (getoffset == null){
@@ -189,7 +189,7 @@ public class PortChat
                 {
                     string getcolor = mySerialPort.ReadLine();
                     
-                    System.Console.WriteLine("Return_value=" + getcolor, i);
+                    System.Console.WriteLine("Return_value={1}", i, getcolor);
                     Thread.Sleep(200);
                 }
                 

@@ -65,6 +65,11 @@ public class JobTests
         Assert.Contains("RS232.exe COM8 COLOR", output);
         Assert.Contains("RS232.exe COM8  \"VOLT 12;CURR 1.5 \"", output);
         Assert.Equal(1, exit);
+
+        // A port and no command gets the usage too, before the port is opened.
+        (output, exit) = Run(NewDir(), "COM8");
+        Assert.Contains("*****Please after RS232.exe add command:", output);
+        Assert.Equal(1, exit);
     }
 
     [Fact]
