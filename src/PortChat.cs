@@ -138,8 +138,7 @@ public class PortChat
                             // Any other command is sent without a line ending and is written again
                             // every 500 ms until the process exits.
                             mySerialPort.Write(Command);
-                            int sendstate = 500;
-                            Thread.Sleep(sendstate);
+                            Thread.Sleep(500);
 
                         }
                     
@@ -157,7 +156,6 @@ public class PortChat
     
     public static void Read()
     {
-        StringComparer stringComparer = StringComparer.OrdinalIgnoreCase;
         string getoffset;
         try
         {
